@@ -1,0 +1,42 @@
+using UnityEngine;
+
+namespace LevelInfo
+{
+    /// <summary>
+    /// Per-level weights for each kind of block that can spawn.
+    /// </summary>
+    [System.Serializable]
+    public class LevelData
+    {
+        [SerializeField] private float emptyBlock;
+        [SerializeField] private float boxBlock;
+        [SerializeField] private float lifex2Block;
+        [SerializeField] private float boosterBlock;
+        [SerializeField] private float ghostBlock;
+        [SerializeField] private float razerBlock;
+        [SerializeField] private float coinBlock;
+
+        public float EmptyBlock { get { return emptyBlock; } set { emptyBlock = value; } }
+        public float BoxBlock { get { return boxBlock; } set { boxBlock = value; } }
+        public float Lifex2Block { get { return lifex2Block; } set { lifex2Block = value; } }
+        public float BoosterBlock { get { return boosterBlock; } set { boosterBlock = value; } }
+        public float GhostBlock { get { return ghostBlock; } set { ghostBlock = value; } }
+        public float RazerBlock { get { return razerBlock; } set { razerBlock = value; } }
+        public float CoinBlock { get { return coinBlock; } set { coinBlock = value; } }
+    }
+
+    /// <summary>
+    /// Asset holding one LevelData per level, in level order.
+    /// </summary>
+    public class LevelManager : ScriptableObject
+    {
+        private const string assetName = "LevelInfo";
+        private const string path = "Resources";
+        private const string assetExtension = ".asset";
+
+        [SerializeField]
+        private LevelData[] datas;
+        public LevelData[] Datas { get { return datas; } }
+
+    }
+}
