@@ -159,7 +159,7 @@ public class BoosterHandler : MonoBehaviour
     {
         // Booster can be started only while the game is idle between shots, and only once per
         // turn.
-        if (GameManager.Instance.State != GameManager.GameState.IDLE)
+        if (GameManager.Instance.State != GameManager.STATE.CAN_INPUT)
             return;
         if (useBooster) //이미 사용중이면 리턴
             return;

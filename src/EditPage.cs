@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using B83.Win32;
 using UnityEngine.UI;
 using System.IO;
 using Alpha;

@@ -1138,6 +1138,7 @@ public class GameManager : Singleton<GameManager>
         startBallCount = DataContainer<Root>.Data.gameData.record.startBallCount;
 
         SetLevelData();
+        levelManager.Init();
         SetBlockProbByData();
         if (DataContainer<Root>.Data.gameData.record.savedBlocks.Count <= 0)
         {

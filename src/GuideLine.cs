@@ -289,8 +289,36 @@ public class GuideLine : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Marks the blocks the booster spread would hit from this block: its row and its column,
+    /// as CBlock.HitBooster walks them, the block itself left out.
+    /// </summary>
     private void UpdateBoosterGuide(GameObject hitObject, float ratio)
     {
+        CBlock hitBlock = hitObject.GetComponent<CBlock>();
+        if (hitBlock == null)
+        {
+            return;
+        }
+
+        CBlock block = null;
+        for (int i = 0; i < 7; ++i)
+        {
+            block = GameManager.Instance.blockSlots[hitBlock.Height * 7 + i].Block;
+            if (block != hitBlock && CanShowBoosterGuide(block, i, hitBlock.Height))
+            {
+                MakeBoosterGuide(block, block.myTransform.position);
+            }
+        }
+
+        for (int i = 0; i < 8; ++i)
+        {
+            block = GameManager.Instance.blockSlots[i * 7 + hitBlock.X].Block;
+            if (block != hitBlock && CanShowBoosterGuide(block, hitBlock.X, i))
+            {
+                MakeBoosterGuide(block, block.myTransform.position);
+            }
+        }
     }
 
     private void MakeBoosterGuide(CBlock cb, Vector3 position)

@@ -55,6 +55,7 @@ public class MainPage : APPageHandler
     public override void OnDidEnter(object param)
     {
         isClick = false;
+        ShowPopups();
     }
 
     public override void OnWillLeave()
@@ -126,7 +127,7 @@ public class MainPage : APPageHandler
             return;
 
         APSound.Play("btn");
-        APPageManager.Change("LevelPage");
+        APPageManager.Change("EditPage");
     }
 
     /// <summary>

@@ -2,10 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Pools keyed by prefab name, filled from Resources. It tracks which pool each handed-out object
-/// came from so Release can return it.
+/// Pools keyed by prefab name, filled from Resources by Init. ReleaseAll returns every object
+/// tracked as in use to the pool it came from.
 /// </summary>
-public class ObjectPoolManager : Alpha.Singleton<ObjectPoolManager> 
+public partial class ObjectPoolManager : Alpha.Singleton<ObjectPoolManager> 
 {
 	
 	public const string CachePathResourcesRoot = "data/objects"; 
@@ -37,54 +37,6 @@ public class ObjectPoolManager : Alpha.Singleton<ObjectPoolManager>
 		isReady = true;
 	}
 	
-	/// <summary>
-	/// Returns null for an unknown key. Dictionary.Add throws if the pool hands out an object that
-	/// is still in use.
-	/// </summary>
-	public GameObject GetObject(string key)
-	{
-		ObjectPool pool;
-		if(pools.TryGetValue(key, out pool))
-		{
-			GameObject g = pool.GetObject();
-			itemsInUse.Add(g, pool);			
-			return g;
-		}
-		
-		return null;
-	}
-
-	/// <summary>
-	/// Unlike GetObject(key), this activates the object. An unknown key throws here.
-	/// </summary>
-	public T GetObject<T>(string key)
-	{
-		GameObject gameObject = GetObject(key);
-        gameObject.SetActive(true);
-		return gameObject.GetComponent<T>();
-	}
-
-
-	/// <summary>
-	/// Objects this manager didn't hand out, or null, are ignored.
-	/// </summary>
-	public void Release(GameObject g)
-	{
-        if (g != null)
-        {
-            if (itemsInUse.ContainsKey(g))
-            {
-                ObjectPool pool = itemsInUse[g];
-                if (pool == null)
-                {
-                    Debug.Log(g.name);
-                }
-                pool.Release(g);
-                itemsInUse.Remove(g);
-            }
-        }
-    }
-
 	public void ReleaseAll()
 	{
 		List<GameObject> keys = new List<GameObject>(itemsInUse.Keys);

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Alpha;
 
-public class ObjectPoolManager : Singleton<ObjectPoolManager>
+public partial class ObjectPoolManager : Singleton<ObjectPoolManager>
 {
     [SerializeField]
     private GameObject[] objects;

@@ -214,7 +214,7 @@ public class PlayPage : APPageHandler
                             {
                                 // Save data is cleared before the stage ends and restarts, so Init
                                 // starts fresh.
-                                GameManager.Instance.ClearSaveData();
+                                GameManager.Instance.ClearSaveData(false);
                                 EndStageEvent(false, 0);
                                 GameManager.Instance.Release();
                                 StartStageEvent();
@@ -240,7 +240,7 @@ public class PlayPage : APPageHandler
         if (GameManager.Instance.tutorialHandler.IsTutorial)
             return;
         // Store opens only while a round is actively playing.
-        if (GameManager.Instance.State != GameManager.GameState.PLAYING)
+        if (GameManager.Instance.State != GameManager.STATE.CAN_INPUT)
             return;
         
         APSound.Play("btn");
@@ -266,7 +266,7 @@ public class PlayPage : APPageHandler
             return;
         if (GameManager.Instance.tutorialHandler.IsTutorial)
         {
-            if (GameManager.Instance.State != GameManager.GameState.PLAYING)
+            if (GameManager.Instance.State != GameManager.STATE.CAN_INPUT)
                 return;
             GameManager.Instance.tutorialHandler.OnEscape();
             return;
@@ -300,7 +300,7 @@ public class PlayPage : APPageHandler
                             string value1 = p1 as string;
                             if (value1.Equals("yes"))
                             {
-                                GameManager.Instance.ClearSaveData();
+                                GameManager.Instance.ClearSaveData(false);
                                 EndStageEvent(false, 0);
                                 GameManager.Instance.Release();
                                 StartStageEvent();
@@ -363,7 +363,7 @@ public class PlayPage : APPageHandler
                                 string value1 = p1 as string;
                                 if (value1.Equals("yes"))
                                 {
-                                    GameManager.Instance.ClearSaveData();
+                                    GameManager.Instance.ClearSaveData(false);
                                     EndStageEvent(false, 0);
                                     GameManager.Instance.Release();
                                     StartStageEvent();

@@ -2,7 +2,6 @@ using UnityEngine;
 using Alpha;
 using TMPro;
 using Data;
-using Coffee.UIEffects;
 
 public class RestorePopup : APPopupHandler
 {

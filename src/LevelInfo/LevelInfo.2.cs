@@ -6,15 +6,15 @@ namespace LevelInfo
     /// Per-level weights for each kind of block that can spawn.
     /// </summary>
     [System.Serializable]
-    public class LevelData
+    public partial class LevelData
     {
-        [SerializeField] private float emptyBlock;
-        [SerializeField] private float boxBlock;
-        [SerializeField] private float lifex2Block;
-        [SerializeField] private float boosterBlock;
-        [SerializeField] private float ghostBlock;
-        [SerializeField] private float razerBlock;
-        [SerializeField] private float coinBlock;
+        [SerializeField] private float emptyBlock = 1;
+        [SerializeField] private float boxBlock = 88;
+        [SerializeField] private float lifex2Block = 4;
+        [SerializeField] private float boosterBlock = 0;
+        [SerializeField] private float ghostBlock = 4;
+        [SerializeField] private float razerBlock = 3;
+        [SerializeField] private float coinBlock = 0;
 
         public float EmptyBlock { get { return emptyBlock; } set { emptyBlock = value; } }
         public float BoxBlock { get { return boxBlock; } set { boxBlock = value; } }
@@ -28,7 +28,7 @@ namespace LevelInfo
     /// <summary>
     /// Asset holding one LevelData per level, in level order.
     /// </summary>
-    public class LevelManager : ScriptableObject
+    public partial class LevelManager
     {
         private const string assetName = "LevelInfo";
         private const string path = "Resources";

@@ -5,15 +5,7 @@ namespace LevelInfo {
     /// <summary>
     /// 가중치의 합은 100이 돼야함
     /// </summary>
-    public class LevelData {
-        public float EmptyBlock = 1;
-        public float BoxBlock = 88;
-        public float Lifex2Block = 4;
-        public float BoosterBlock = 0;
-        public float GhostBlock = 4;
-        public float RazerBlock = 3;
-        public float CoinBlock = 0;
-
+    public partial class LevelData {
         public float STotal = 0;
 
         /// <summary>
@@ -27,14 +19,9 @@ namespace LevelInfo {
     /// Holds the three weight sets picked by level band in GameManager.SetBlockProbByData. Init
     /// must run before that reads Datas.
     /// </summary>
-    public class LevelManager : MonoBehaviour {
-        public LevelData[] Datas {
-            get;
-            private set;
-        }
-
+    public partial class LevelManager : MonoBehaviour {
         public void Init() {
-            Datas = new LevelData[3];
+            datas = new LevelData[3];
             
             // level 1 (보통 1레벨에선 보통 만들어질 확률이 낮음 다른걸 채워준다. 1레벨은 같은 스테이지 이므로)
             Datas[0] = new LevelData();
