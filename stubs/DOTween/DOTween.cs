@@ -14,12 +14,13 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic }
+    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic }
 
     public enum LoopType { Restart, Yoyo }
 
     /// <summary>
-    /// Every tween not inside a sequence. The engine calls Tick once per frame and Reset between runs.
+    /// Every tween not inside a sequence. The engine calls Tick once per frame (tweens run on scaled
+    /// time; src never asks for unscaled updates) and Reset between runs.
     /// </summary>
     public static class DOTween
     {
@@ -31,7 +32,7 @@ namespace DG.Tweening
             foreach (var t in tweens.ToArray())
             {
                 if (!t.killed)
-                    t.Step(t.unscaled ? unscaledDeltaTime : deltaTime);
+                    t.Step(deltaTime);
             }
             tweens.RemoveAll(t => t.killed);
         }
@@ -58,11 +59,6 @@ namespace DG.Tweening
             var s = new Sequence();
             Add(s);
             return s;
-        }
-
-        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
-        {
-            return Tweener.Make(null, getter, setter, endValue, duration, (a, b, k) => a + (b - a) * k);
         }
 
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
@@ -104,9 +100,6 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return k;
-                case Ease.InSine: return 1f - (float)Math.Cos(k * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(k * Math.PI / 2);
-                case Ease.InOutSine: return -0.5f * ((float)Math.Cos(Math.PI * k) - 1f);
                 case Ease.InQuad: return k * k;
                 case Ease.InOutQuad: return k < 0.5f ? 2f * k * k : 1f - 2f * (1f - k) * (1f - k);
                 case Ease.InCubic: return k * k * k;
@@ -129,7 +122,6 @@ namespace DG.Tweening
         internal int loops = 1;
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
-        internal bool unscaled;
         internal bool killed;
         internal bool sequenced;
         internal TweenCallback onComplete;
@@ -335,7 +327,6 @@ namespace DG.Tweening
 
         readonly List<Item> items = new List<Item>();
         float duration;
-        float lastAt;
 
         internal Sequence()
         {
@@ -352,30 +343,13 @@ namespace DG.Tweening
             return Insert(duration, t);
         }
 
-        public Sequence Join(Tween t)
-        {
-            return Insert(lastAt, t);
-        }
-
         public Sequence Insert(float atPosition, Tween t)
         {
             DOTween.Remove(t);
             t.sequenced = true;
-            lastAt = atPosition;
             Place(new Item { at = atPosition, tween = t });
             duration = Math.Max(duration, atPosition + t.FullDuration);
             return this;
-        }
-
-        public Sequence AppendInterval(float interval)
-        {
-            duration += interval;
-            return this;
-        }
-
-        public Sequence AppendCallback(TweenCallback callback)
-        {
-            return InsertCallback(duration, callback);
         }
 
         public Sequence InsertCallback(float atPosition, TweenCallback callback)
@@ -449,13 +423,6 @@ namespace DG.Tweening
         public static T SetId<T>(this T t, object id) where T : Tween
         {
             t.id = id;
-            return t;
-        }
-
-        /// <summary>true: the tween runs on unscaled time, ignoring Time.timeScale.</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            t.unscaled = isIndependentUpdate;
             return t;
         }
 

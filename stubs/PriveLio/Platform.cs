@@ -37,53 +37,55 @@ namespace PriveLio
         }
 
         /// <summary>Why the app is about to leave (ad, browser); cleared when it comes back.</summary>
-        public string recoverPoint { get; set; }
+        public string recoverPoint
+        {
+            get { return PlatformAgent.IsAlive ? PlatformAgent.Instance.recoverPoint : null; }
+            set { PlatformAgent.Instance.recoverPoint = value; }
+        }
     }
 
     public static class Platform
     {
         public static void SetRecoverPoint(string name)
         {
-            PlatformAgent.Ensure();
             Context.BMPlatform.recoverPoint = name;
         }
     }
 
     /// <summary>
-    /// Hidden object kept across scenes: it clears the recover point when the app comes back from the
-    /// background (OnApplicationPause(false)), and its end (Engine.Reset) ends the SDK's run state.
+    /// Hidden object kept across scenes that holds the SDK's state for one run: it clears the recover
+    /// point when the app comes back from the background (OnApplicationPause(false)); Engine.Reset
+    /// destroys it, so the next run starts afresh.
     /// </summary>
     internal sealed class PlatformAgent : MonoBehaviour
     {
         static PlatformAgent instance;
+        internal string recoverPoint;
+        internal readonly List<string> purchases = new List<string>();
 
         public static bool IsAlive
         {
             get { return instance != null; }
         }
 
-        public static void Ensure()
+        public static PlatformAgent Instance
         {
-            if (instance != null)
-                return;
-            var go = new GameObject("PriveLio");
-            DontDestroyOnLoad(go);
-            instance = go.AddComponent<PlatformAgent>();
+            get
+            {
+                if (instance == null)
+                {
+                    var go = new GameObject("PriveLio");
+                    DontDestroyOnLoad(go);
+                    instance = go.AddComponent<PlatformAgent>();
+                }
+                return instance;
+            }
         }
 
         void OnApplicationPause(bool paused)
         {
             if (!paused)
-                Context.BMPlatform.recoverPoint = null;
-        }
-
-        void OnDestroy()
-        {
-            if (instance != this)
-                return;
-            instance = null;
-            Context.BMPlatform.recoverPoint = null;
-            Store.UncleBill.ClearPurchases();
+                recoverPoint = null;
         }
     }
 
@@ -174,23 +176,16 @@ namespace PriveLio.Store
     /// <summary>Billing: nothing was bought, unless a test records a purchase (kept for this run only).</summary>
     public static class UncleBill
     {
-        static readonly List<string> purchases = new List<string>();
-
         public static void RecordPurchase(string priceID)
         {
-            PlatformAgent.Ensure();
-            purchases.Add(priceID);
-        }
-
-        internal static void ClearPurchases()
-        {
-            purchases.Clear();
+            PlatformAgent.Instance.purchases.Add(priceID);
         }
 
         public static void RestoreAllPurchases(Action<string[]> callback)
         {
-            Debug.Log(string.Format("Billing: restore found {0} purchase(s)", purchases.Count));
-            callback(purchases.ToArray());
+            var bought = PlatformAgent.Instance.purchases.ToArray();
+            Debug.Log(string.Format("Billing: restore found {0} purchase(s)", bought.Length));
+            callback(bought);
         }
     }
 }

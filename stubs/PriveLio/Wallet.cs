@@ -19,14 +19,16 @@ namespace PriveLio
         const string Key = "PriveLio.Wallet";
         static readonly Dictionary<string, int> counts = new Dictionary<string, int>();
         static string loadedPath;
+        static PlatformAgent loadedRun;
 
         static Dictionary<string, int> Counts
         {
+            // The platform's hidden object marks the run: a new one (after start or Engine.Reset) reloads.
             get
             {
-                if (!PlatformAgent.IsAlive || loadedPath != Application.persistentDataPath)
+                if (loadedRun != PlatformAgent.Instance || loadedPath != Application.persistentDataPath)
                 {
-                    PlatformAgent.Ensure();
+                    loadedRun = PlatformAgent.Instance;
                     loadedPath = Application.persistentDataPath;
                     counts.Clear();
                     foreach (var pair in PlayerPrefs.GetString(Key, string.Empty).Split(';'))

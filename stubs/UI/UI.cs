@@ -35,10 +35,12 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>The listeners a UI control calls when its value changes (Unity wires them in the scene).</summary>
+    /// <summary>The listeners a UI control calls when its value changes (Unity wires them in the scene);
+    /// copied with the control by Instantiate.</summary>
+    [Serializable]
     public class ValueChangedEvent<T>
     {
-        readonly List<Action<T>> listeners = new List<Action<T>>();
+        List<Action<T>> listeners = new List<Action<T>>();
 
         public void AddListener(Action<T> call)
         {

@@ -67,7 +67,6 @@ namespace UnityEngine
             Resources.Reset();
             Random.rng = new System.Random(0);
             Time.timeD = 0;
-            Time.unscaledTime = 0f;
             Time.unscaledDeltaTime = 0f;
             Time.frameDelta = 0f;
             Time.frameCount = 0;
@@ -129,7 +128,6 @@ namespace UnityEngine
         {
             unscaledClock += FrameTime;
             Time.unscaledDeltaTime = FrameTime;
-            Time.unscaledTime = (float)unscaledClock;
             Time.frameDelta = FrameTime * Time.timeScale;
             Time.timeD += Time.frameDelta;
             Time.frameCount++;

@@ -157,12 +157,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T[] all = GetComponentsInChildren<T>();
-            return all.Length > 0 ? all[0] : default(T);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -207,10 +201,8 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.transform; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
         public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
@@ -230,8 +222,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour && go != null) Engine.Refresh(transform, false);
             }
         }
-
-        public bool isActiveAndEnabled { get { return enabledFlag && go != null && go.activeInHierarchy; } }
     }
 
     /// <summary>Gets Awake, OnEnable, Start, Update... by reflection, as Unity sends them.</summary>
@@ -300,12 +290,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            T so = (T)Activator.CreateInstance(typeof(T), true);
-            so.objName = typeof(T).Name;
-            return so;
-        }
     }
 
     /// <summary>Copies objects the way Instantiate does: serialized fields only, references into the

@@ -37,7 +37,7 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1f, 1f);
 
         internal override bool Cast(Vector2 p, float r, Vector2 d, float maxDist, out float t, out Vector2 normal, out Vector2 point)
         {
@@ -139,7 +139,7 @@ namespace UnityEngine
             Vector2 q = p - c;
             if (q.magnitude <= big)
             {
-                normal = q.magnitude > 1e-6f ? q.normalized : Vector2.up;
+                normal = q.magnitude > 1e-6f ? q.normalized : new Vector2(0f, 1f);
                 point = c + normal * WorldRadius;
                 return true;
             }

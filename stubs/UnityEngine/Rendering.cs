@@ -27,7 +27,6 @@ namespace UnityEngine
     /// <summary>An orthographic camera looking along +z; its pixel size is the Screen's.</summary>
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
 

@@ -17,18 +17,15 @@ namespace UnityEngine
         public static float deltaTime { get { return inFixed ? fixedDeltaTime : frameDelta; } }
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get { return (float)timeD; } }
-        public static float unscaledTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get; internal set; }
+        internal static int frameCount;
     }
 
     public enum KeyCode
     {
         None = 0,
         Escape = 27,
-        Space = 32,
-        Return = 13,
     }
 
     /// <summary>Driven by the host through SetMousePosition, SetMouseButton, PressKey and SetAxis.</summary>
@@ -104,6 +101,7 @@ namespace UnityEngine
     public static class Application
     {
         static string persistent = Path.Combine(Path.GetTempPath(), "stubs-persistent-" + Environment.ProcessId);
+        static string created;
 
         /// <summary>Where the game's data lives (Unity's Assets folder); the host sets it.</summary>
         public static string dataPath { get; set; } = Environment.CurrentDirectory;
@@ -113,7 +111,11 @@ namespace UnityEngine
         {
             get
             {
-                Directory.CreateDirectory(persistent);
+                if (created != persistent)
+                {
+                    Directory.CreateDirectory(persistent);
+                    created = persistent;
+                }
                 return persistent;
             }
             set { persistent = value; }
@@ -178,17 +180,11 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
             return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")
@@ -197,17 +193,6 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
 
         public static void Save()
         {

@@ -1,12 +1,11 @@
 // Stand-in for Unity's Transform and RectTransform: hierarchy, local and world position, scale, z rotation.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     /// <summary>World math uses parent position, scale and rotation about z (all the 2D game needs).</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform parentT;
         [NonSerialized] internal List<Transform> children = new List<Transform>();
@@ -20,10 +19,7 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root { get { return parentT == null ? this : parentT.root; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+        internal Transform root { get { return parentT == null ? this : parentT.root; } }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
@@ -49,13 +45,6 @@ namespace UnityEngine
         }
 
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-
-        public void SetAsLastSibling()
-        {
-            if (parentT == null) return;
-            parentT.children.Remove(this);
-            parentT.children.Add(this);
-        }
 
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
         public Vector3 localScale { get { return localScl; } set { localScl = value; } }
@@ -86,13 +75,13 @@ namespace UnityEngine
             return new Vector3(v.x * c - v.y * s, v.x * s + v.y * c, v.z);
         }
 
-        public Vector3 TransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = localPos + RotateZ(Vector3.Scale(localScl, p), localEuler.z);
             return parentT == null ? local : parentT.TransformPoint(local);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 q = parentT == null ? p : parentT.InverseTransformPoint(p);
             q = RotateZ(q - localPos, -localEuler.z);
@@ -120,14 +109,10 @@ namespace UnityEngine
     /// <summary>A UI transform; anchoredPosition is the local x/y (anchors and pivots at the centre).</summary>
     public class RectTransform : Transform
     {
-        internal Vector2 size = new Vector2(100f, 100f);
-
         public Vector2 anchoredPosition
         {
             get { return new Vector2(localPos.x, localPos.y); }
             set { localPos = new Vector3(value.x, value.y, localPos.z); }
         }
-
-        public Vector2 sizeDelta { get { return size; } set { size = value; } }
     }
 }
