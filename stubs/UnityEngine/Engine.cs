@@ -216,6 +216,7 @@ namespace UnityEngine
             }
             mouseOver = now;
             if (now != null) SendLive(now, "OnMouseOver");
+            if (now != null && Input.GetMouseButtonDown(0)) SendLive(now, "OnMouseDown");
         }
 
         static void SendLive(GameObject go, string message)
