@@ -68,6 +68,12 @@ public class PlaySettingPopup : APPopupHandler
         APSound.Play("btn");
     }
 
+    public void OnClickHelp()
+    {
+        APSound.Play("btn");
+        Hide("help");
+    }
+
     public void OnClickReset()
     {
         APSound.Play("btn");

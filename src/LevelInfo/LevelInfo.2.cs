@@ -26,7 +26,7 @@ namespace LevelInfo
     }
 
     /// <summary>
-    /// Asset holding one LevelData per level, in level order.
+    /// Holds one LevelData per level band, in level order.
     /// </summary>
     public partial class LevelManager
     {
