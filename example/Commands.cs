@@ -80,6 +80,11 @@ public class Commands
                 if (w.Length < 2 || !Enum.TryParse(w[1], true, out KeyCode key)) throw new ArgumentException("usage: key Escape");
                 UnityEngine.Input.PressKey(key);
                 break;
+            case "scroll":
+                UnityEngine.Input.SetAxis("Mouse ScrollWheel", Number(w, 1));
+                for (int i = 0; i < SettleFrames; i++) Engine.Frame();
+                UnityEngine.Input.SetAxis("Mouse ScrollWheel", 0f);
+                return;
             case "pause":
             case "resume":
                 Engine.SetApplicationPause(w[0] == "pause");
@@ -91,7 +96,7 @@ public class Commands
                 quit = true;
                 return;
             default:
-                throw new ArgumentException("unknown command " + w[0] + " (wait, mouse, press, release, call, joystick, key, pause, resume, screen, quit)");
+                throw new ArgumentException("unknown command " + w[0] + " (wait, mouse, press, release, call, joystick, key, scroll, pause, resume, screen, quit)");
         }
         for (int i = 0; i < SettleFrames; i++) Engine.Frame();
     }
@@ -258,7 +263,7 @@ public class Commands
     {
         List<EBlock> cells = Shown<EBlock>().ToList();
         if (cells.Count == 0) return;
-        s.Append("editor board (1 block, 0 empty; top row first):\n");
+        s.AppendFormat(CultureInfo.InvariantCulture, "editor board (1 block, 0 empty; top row first; scrolled to y {0:0.00}):\n", cells[0].transform.parent.localPosition.y);
         foreach (var row in cells.GroupBy(c => (int)Math.Round(c.transform.localPosition.y / 0.8f)).OrderByDescending(g => g.Key))
             s.AppendFormat("  {0,2}  {1}\n", row.Key, string.Join(" ", row.OrderBy(c => c.transform.localPosition.x).Select(c => c.State)));
     }

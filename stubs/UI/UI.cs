@@ -47,16 +47,6 @@ namespace UnityEngine.UI
             listeners.Add(call);
         }
 
-        public void RemoveListener(Action<T> call)
-        {
-            listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         public void Invoke(T value)
         {
             foreach (var call in listeners.ToArray())

@@ -102,12 +102,6 @@ namespace UnityEngine
             build();
         }
 
-        /// <summary>A prefab or asset that Resources.Load / LoadAll find under this path.</summary>
-        public static void AddResource(string path, Object asset)
-        {
-            Resources.added.Add(new KeyValuePair<string, Object>(path, asset));
-        }
-
         /// <summary>Runs frames until this much unscaled time has passed.</summary>
         public static void Advance(float seconds)
         {

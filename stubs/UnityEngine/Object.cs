@@ -184,15 +184,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform t = transform; t != null; t = t.parentT)
-            {
-                if (includeInactive || t.go.activeInHierarchy) list.AddRange(t.go.components.Where(c => !c.destroyed).OfType<T>());
-            }
-            return list.ToArray();
-        }
     }
 
     public class Component : Object
@@ -205,7 +196,6 @@ namespace UnityEngine
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
     }
 
     public class Behaviour : Component
@@ -246,7 +236,6 @@ namespace UnityEngine
             if (routine != null && routine.owner == this) routine.Stop();
         }
 
-        public void StopAllCoroutines() { Coroutine.StopAll(this); }
 
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 

@@ -84,7 +84,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Engine.Write(Convert.ToString(message)); }
-        public static void LogWarning(object message) { Engine.Write("Warning: " + message); }
         public static void LogError(object message) { Engine.Write("Error: " + message); }
         public static void LogException(Exception exception) { Engine.Write("Exception: " + exception); }
     }
@@ -208,26 +207,16 @@ namespace UnityEngine
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "BG", "block", "ball" };
 
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            return layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (mask, l) => mask | (1 << l));
-        }
     }
 
     /// <summary>Art and sound are blank placeholders: a sprite or clip asked for by name is a blank one of
-    /// that name (the same object each time). Objects the host added with Engine.AddResource come first.</summary>
+    /// that name (the same object each time); there are no other assets.</summary>
     public static class Resources
     {
-        internal static readonly List<KeyValuePair<string, Object>> added = new List<KeyValuePair<string, Object>>();
         static readonly Dictionary<(Type, string), Object> blanks = new Dictionary<(Type, string), Object>();
 
         public static T Load<T>(string path) where T : Object
         {
-            foreach (var pair in added)
-            {
-                if (pair.Key == path && pair.Value is T t) return t;
-            }
             if (typeof(T) != typeof(Sprite) && typeof(T) != typeof(AudioClip)) return null;
             if (!blanks.TryGetValue((typeof(T), path), out Object blank))
             {
@@ -238,16 +227,14 @@ namespace UnityEngine
             return (T)blank;
         }
 
-        /// <summary>The added objects of type T whose path is in the folder <paramref name="path"/>.</summary>
+        /// <summary>No prefabs are kept as assets: the folder is empty.</summary>
         public static T[] LoadAll<T>(string path) where T : Object
         {
-            string folder = path.TrimEnd('/') + "/";
-            return added.Where(p => p.Key.StartsWith(folder, StringComparison.Ordinal) && p.Value is T).Select(p => (T)p.Value).ToArray();
+            return new T[0];
         }
 
         internal static void Reset()
         {
-            added.Clear();
             blanks.Clear();
         }
     }
