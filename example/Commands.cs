@@ -210,7 +210,8 @@ public class Commands
         if (dots + marks > 0) s.AppendFormat("aim: {0} guide dots, {1} booster marks\n", dots, marks);
         string toggles = string.Join(", ", Shown<UGUIToggle>().Select(t => Owner(t.transform) + "/" + t.name + (t.IsOn ? " on" : " off")));
         if (toggles.Length > 0) s.Append("toggles: " + toggles + "\n");
-        string shown = string.Join(", ", Markers.Where(name => All().Any(go => go.name == name && go.activeInHierarchy)));
+        Transform[] all = UnityEngine.Object.FindObjectsOfType<Transform>();
+        string shown = string.Join(", ", Markers.Where(name => all.Any(t => t.name == name)));
         if (shown.Length > 0) s.Append("shown: " + shown + "\n");
 
         s.Append("texts:\n");
@@ -279,24 +280,8 @@ public class Commands
     }
 
     /// <summary>Components of type T on objects that are active in the hierarchy, in creation order.</summary>
-    public static IEnumerable<T> Shown<T>()
+    public static IEnumerable<T> Shown<T>() where T : Component
     {
-        foreach (GameObject go in All())
-        {
-            if (!go.activeInHierarchy) continue;
-            foreach (T c in go.GetComponentsInChildren<T>(true))
-            {
-                if (((Component)(object)c).gameObject == go) yield return c;
-            }
-        }
-    }
-
-    static readonly FieldInfo objects = typeof(Engine).GetField("objects", BindingFlags.Static | BindingFlags.NonPublic);
-
-    /// <summary>Every live object. The engine stand-in keeps the list internal (Unity has no public list
-    /// either), so it is read here; the copy allows the game to change it meanwhile.</summary>
-    static GameObject[] All()
-    {
-        return ((List<GameObject>)objects.GetValue(null)).Where(go => go != null).ToArray();
+        return UnityEngine.Object.FindObjectsOfType<T>();
     }
 }

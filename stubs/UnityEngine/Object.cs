@@ -64,15 +64,19 @@ namespace UnityEngine
         /// <summary>A component of type T on an active game object, or null.</summary>
         public static T FindObjectOfType<T>() where T : Object
         {
+            return FindObjectsOfType<T>().FirstOrDefault();
+        }
+
+        /// <summary>The components of type T on active game objects, in the order the objects were made.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var found = new List<T>();
             foreach (GameObject go in Engine.objects.ToArray())
             {
                 if (go.destroyed || !go.activeInHierarchy) continue;
-                foreach (Component c in go.components)
-                {
-                    if (c is T t && !c.destroyed) return t;
-                }
+                found.AddRange(go.components.Where(c => !c.destroyed).OfType<T>());
             }
-            return null;
+            return found.ToArray();
         }
     }
 
