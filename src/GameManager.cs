@@ -848,6 +848,7 @@ public class GameManager : Singleton<GameManager>
         {
             Vector3 p = new Vector3(EndPoint.x + Mathf.Cos(degree / 180f * Mathf.PI), EndPoint.y + Mathf.Sin(degree / 180f * Mathf.PI), 0f);
             Vector3 normal = p - EndPoint;
+            guideLine.Release();
             if (guideLine.IsGoldenAim)
                 guideLine.UpdateGuideLineGoldenAim(EndPoint, normal);
             else
