@@ -35,13 +35,15 @@ public class Ball : MonoBehaviour
         get { return isMove; }
     }
     /// <summary>
-    /// Resets the ball hidden, with no collisions and physics on; the camera size argument is not
-    /// used.
+    /// Resets the ball hidden and at rest, with no collisions and physics on; the camera size
+    /// argument is not used.
     /// </summary>
     public void Init(float camSize)
     {
         circleCollider2D.enabled = false;
         rigidbody.simulated = true;
+        rigidbody.velocity = Vector2.zero;
+        isMove = false;
         nothingCollisionCount = 0;
         SetBooster(false);
         SetVisible(false);

@@ -1174,6 +1174,7 @@ public class GameManager : Singleton<GameManager>
     {
         if (moveBallCoroutine != null)
             StopCoroutine(moveBallCoroutine);
+        fastForwardHandler.ReleaseFastForward();
 
         for (int i = 0; i < ballItems.Count; i++)
             ObjectPoolManager.Instance.Release(ballItems[i].gameObject);
