@@ -29,8 +29,8 @@ public static class Program
     }
 
     /// <summary>
-    /// Sets the data and save folders, registers the scenes, loads "loading" and runs a second of frames
-    /// (the loading passes to the main page); returns the command interpreter writing to output.
+    /// Sets the data and save folders, registers the scenes and loads "loading"; runs no frames (the
+    /// player's `wait` does); returns the command interpreter writing to output.
     /// Tests call Engine.Reset() first.
     /// </summary>
     public static Commands Start(string dataPath, string saveDir, TextWriter output)
@@ -41,7 +41,6 @@ public static class Program
         Engine.Echo = false;
         Scenes.Register();
         Engine.LoadScene("loading");
-        Engine.Advance(1f);
         return new Commands(output);
     }
 

@@ -14,7 +14,8 @@ using Record = Data.SaveData.Record;
 
 /// <summary>
 /// The game as the example starts it, on a copy of src/Data/text (EditPage writes there) and a fresh save
-/// folder, driven by the example's typed commands. Level 1's tutorial is marked as seen unless asked for.
+/// folder, a second of frames in (the loading), driven by the example's typed commands. Level 1's tutorial is
+/// marked as seen unless asked for.
 /// </summary>
 public sealed class TestGame : IDisposable
 {
@@ -43,6 +44,7 @@ public sealed class TestGame : IDisposable
             PlayerPrefs.Save();
         }
         Commands = Program.Start(DataPath, SaveDir, output);
+        Engine.Advance(1f);
     }
 
     /// <summary>The launch point's height: where the balls rest on the floor.</summary>

@@ -1,4 +1,5 @@
-// Stand-in for the consent SDK (GDPR, TERMS): asks only in the region the CONSENT_REGION setting names, agrees at once, remembers it in PlayerPrefs.
+// Stand-in for the consent SDK (GDPR, TERMS): asks only in the region the CONSENT_REGION setting names, shows a ConsentDialog
+// and waits for the player's OnClickAgree, remembers the answer in PlayerPrefs.
 using System;
 using UnityEngine;
 
@@ -9,11 +10,31 @@ static class ConsentRegion
         return string.Equals(Environment.GetEnvironmentVariable("CONSENT_REGION"), region, StringComparison.OrdinalIgnoreCase);
     }
 
-    public static void Agree(string key, string what)
+    public static void Ask(string key, string what, Action callback)
     {
-        Debug.Log(string.Format("Consent: {0} shown, player agreed", what));
+        Debug.Log(string.Format("Consent: {0} asked", what));
+        ConsentDialog dialog = new GameObject("ConsentDialog").AddComponent<ConsentDialog>();
+        dialog.key = key;
+        dialog.what = what;
+        dialog.callback = callback;
+    }
+}
+
+/// <summary>The question on screen; the player answers with OnClickAgree.</summary>
+public class ConsentDialog : MonoBehaviour
+{
+    internal string key;
+    internal string what;
+    internal Action callback;
+
+    public void OnClickAgree()
+    {
         PlayerPrefs.SetInt(key, 1);
         PlayerPrefs.Save();
+        Debug.Log(string.Format("Consent: {0}, player agreed", what));
+        if (callback != null)
+            callback();
+        Destroy(gameObject);
     }
 }
 
@@ -34,9 +55,7 @@ public static class GDPR
 
     public static void Show(Action callback)
     {
-        ConsentRegion.Agree(Key, "GDPR consent");
-        if (callback != null)
-            callback();
+        ConsentRegion.Ask(Key, "GDPR consent", callback);
     }
 }
 
@@ -57,6 +76,6 @@ public static class TERMS
 
     public static void ShowTerms()
     {
-        ConsentRegion.Agree(Key, "terms of service");
+        ConsentRegion.Ask(Key, "terms of service", null);
     }
 }
