@@ -112,14 +112,13 @@ public class Ball : MonoBehaviour
         if (k == 1)
         {
             k = UnityEngine.Random.Range(0, 81);
-            // k/180 is integer division, 0 for these ranges, so cos is 1 and x drops by 1 on both
-            // branches.
-            dir.x -= Mathf.Cos(k / 180 * Mathf.PI);
+            // k is in degrees; x takes away the cosine of that angle.
+            dir.x -= Mathf.Cos(k / 180f * Mathf.PI);
         }
         else
         {
             k = UnityEngine.Random.Range(280, 361);
-            dir.x -= Mathf.Cos(k / 180 * Mathf.PI);
+            dir.x -= Mathf.Cos(k / 180f * Mathf.PI);
         }
         // Forced upward before renormalizing to full speed.
         dir.y = Mathf.Abs(dir.y);

@@ -296,14 +296,6 @@ public class GameManager : Singleton<GameManager>
             patternCanLevel.Add(i);
         }
 
-        // On a resumed game the saved pattern and row are kept, so a new pattern is drawn only
-        // when there are no saved blocks.
-        if (DataContainer<Root>.Data.gameData.record.savedBlocks.Count <= 0)
-        {
-            patternIndex = patternCanLevel[UnityEngine.Random.Range(0, patternCanLevel.Count)];
-            patternMakeLineCount = 0;
-        }
-
         // Levels where the range starts fresh clear the used-pattern record. Levels 1-7 are
         // included, so the record is also cleared at level 7.
         if (currentLevel >= 1 && currentLevel <= 7 || currentLevel == 16 || currentLevel == 51 || currentLevel == 101)
@@ -331,6 +323,14 @@ public class GameManager : Singleton<GameManager>
                     }
                 }
             }
+        }
+
+        // On a resumed game the saved pattern and row are kept, so a new pattern is drawn only
+        // when there are no saved blocks, from those not used yet.
+        if (DataContainer<Root>.Data.gameData.record.savedBlocks.Count <= 0)
+        {
+            patternIndex = patternCanLevel[UnityEngine.Random.Range(0, patternCanLevel.Count)];
+            patternMakeLineCount = 0;
         }
     }
 
@@ -1196,14 +1196,14 @@ public class GameManager : Singleton<GameManager>
     }
 
     /// <summary>
-    /// This looks in the blocks list by a grid index, not in blockSlots.
+    /// The block in the grid slot at column x, row y, or null.
     /// </summary>
     public CBlock GetBlock(int x, int y)
     {
         CBlock returnBlock = null;
         int ix = y * width + x;
-        if (ix < 0 || ix >= blocks.Count) return returnBlock;
-        returnBlock = blocks[ix];
+        if (ix < 0 || ix >= blockSlots.Count) return returnBlock;
+        returnBlock = blockSlots[ix].Block;
         return returnBlock;
     }
 

@@ -88,9 +88,8 @@ public class GuideLine : MonoBehaviour
 
         if (GameManager.Instance.boosterHandler.UseBooster)
         {
-            // Reads hit.collider without a null check, so this step assumes the first cast found
-            // something.
-            if (hit.collider.gameObject.layer != LayerMask.NameToLayer("BG") && !hit.collider.isTrigger)
+            // Only when the first cast found something.
+            if (hit.collider != null && hit.collider.gameObject.layer != LayerMask.NameToLayer("BG") && !hit.collider.isTrigger)
             {
                 UpdateBoosterGuide(hit.collider.gameObject, ratio);
             }
@@ -140,8 +139,8 @@ public class GuideLine : MonoBehaviour
             }
 
             // The "down" collider ends the path with no reflected tail, because a ball reaching it
-            // stops.
-            if (hit.collider.name.Equals("down"))
+            // stops; so does a path that hit nothing, having no point to bounce from.
+            if (hit.collider == null || hit.collider.name.Equals("down"))
             {
                 isContinue = true;
                 break;

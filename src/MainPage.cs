@@ -73,14 +73,14 @@ public class MainPage : APPageHandler
         {
             return;
         }
-        // Set before the transition and popup checks, so a tap rejected by them still blocks later
-        // taps until the page is entered again.
-        isClick = true;
 
         if (APPageManager.IsPlayingTransition)
             return;
         if (APPopupManager.CurrentPopup != null)
             return;
+        // Set after the transition and popup checks, so only an accepted tap blocks later taps
+        // until the page is entered again.
+        isClick = true;
         // 씬 이동
         APSound.Play("btn");
         APPageManager.Change("PlayPage");

@@ -86,7 +86,9 @@ public class RevivalPopup : APPopupHandler
         bool isDone = false;
         while (!isDone)
         {
-            count -= Time.deltaTime;
+            // The countdown waits while an ad is pending, so it cannot refuse during the ad.
+            if (!isAnimation)
+                count -= Time.deltaTime;
 
             progress.fillAmount = count / 5;
 
@@ -156,8 +158,9 @@ public class RevivalPopup : APPopupHandler
 
         APSound.Play("btn");
         PriveLio.Platform.SetRecoverPoint("video");
-        // The countdown keeps running while the ad plays; a failed or skipped ad leaves the popup
-        // open.
+        // Blocks input and holds the countdown until the ad callback; a failed or skipped ad leaves
+        // the popup open.
+        isAnimation = true;
         PriveLio.Context.AdManager.ShowVideo("rewardad", (result) =>
         {
             if (result)
@@ -183,6 +186,7 @@ public class RevivalPopup : APPopupHandler
             return;
 
         APSound.Play("btn");
+        isClicked = true;
 
         // The coins are spent and saved before the popup closes with "yes".
         PriveLio.Wallet.Use("coin", 150, "revive");

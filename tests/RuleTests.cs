@@ -286,19 +286,19 @@ public class RuleTests
     }
 
     /// <summary>A block reaching row 0 ends the game; reviving for 150 coins clears the three lowest lines holding
-    /// loss-causing blocks, play goes on, and the run can't revive again.</summary>
+    /// loss-causing blocks, play goes on, and the run can't revive again. A double tap pays once.</summary>
     [Fact]
     public void Revival_ClearsThreeLines()
     {
         using var g = new TestGame(Board(10, 1, Enumerable.Range(1, 5).Select(y => Block(N, 50, 0, y)).ToArray()));
-        PriveLio.Wallet.Gain("coin", 150, "test");
+        PriveLio.Wallet.Gain("coin", 300, "test");
         g.Run(Play, "wait 1");
         ShootUp(g, 3);
         Assert.Contains("popups: RevivalPopup", g.Screen());
-        g.Run("call RevivalPopup OnClickRevive", "wait 2");
+        g.Run("call RevivalPopup OnClickRevive", "call RevivalPopup OnClickRevive", "wait 2");
         o.WriteLine(g.Screen());
         Assert.Equal(GameManager.STATE.CAN_INPUT, Game.State);
-        Assert.Equal(0, PriveLio.Wallet.GetItemCount("coin"));
+        Assert.Equal(150, PriveLio.Wallet.GetItemCount("coin"));
         Assert.Equal(new[] { true, true, true, false, false }, Enumerable.Range(0, 5).Select(y => At(0, y) == null));
         Assert.False(Saved.canRevival);
         CheckNoExceptions();
